@@ -199,6 +199,7 @@ namespace LanvoRix.QuanoTro
                 form.AddField("username", username);
 
                 // wait for the response, handle it and fire off a login event.
+                _loginBusy[type] = true;
                 _http.Post(url, form.data, headers, (code, response) => HandleResponse(code, response, type, GRANT_TYPE_PASSWORD),
                     (code, response) => HandleError(code, response, type, GRANT_TYPE_PASSWORD));
             }
@@ -228,6 +229,7 @@ namespace LanvoRix.QuanoTro
                 form.AddField("refresh_token", refreshToken);
 
                 // wait for the response, handle it and fire off a login event.
+                _loginBusy[type] = true;
                 _http.Post(url, form.data, headers, (code, response) => HandleResponse(code, response, type, GRANT_TYPE_REFRESHTOKEN), 
                                                      (code, response) => HandleError(code, response, type, GRANT_TYPE_REFRESHTOKEN));
             }

@@ -1,0 +1,62 @@
+using LanvoRix;
+using LanvoRix.ConfigModels;
+using UnityEngine;
+
+/// <summary>
+/// Shows a new level: the first two buildings it unlocks, or else its currency reward.
+/// </summary>
+public class LevelUpPopupState : PopupBaseState
+{
+	protected override void Awake()
+	{
+		base.Awake();
+		CIGGameState.Instance.ValueChangedEvent += this.OnGameStateChanged;
+	}
+
+	private void OnDestroy()
+	{
+		if(CIGGameState.Instance != null)
+		{
+			CIGGameState.Instance.ValueChangedEvent -= this.OnGameStateChanged;
+		}
+	}
+
+	private void OnGameStateChanged(string key, object oldValue, object newValue)
+	{
+		if(key == "Level")
+		{
+			this.OpenPopup((int)newValue);
+		}
+	}
+
+	public void OpenPopup(int level)
+	{
+		LevelDefinition definition = this.GameState.Levels[level - 1];
+		LevelUpPopupView view = (LevelUpPopupView)this.View;
+		string title = string.Format(Localization.Get("level_up_title"), level);
+		this.OpenView();
+		if(definition.Buildings.Length > 0)
+		{
+			BuildingDefinition first = GameConfig.Instance.GetBuilding(definition.Buildings[0]);
+			BuildingDefinition second = definition.Buildings.Length > 1 ? GameConfig.Instance.GetBuilding(definition.Buildings[1]) : null;
+			view.ShowBuildings(title, Localization.Get("level_up_subtitle"), Icon(first), Name(first), Icon(second), Name(second));
+		}
+		else
+		{
+			foreach(string currency in definition.Reward.Keys)
+			{
+				view.ShowCurrency(title, Formatter.Instance.GameCurrency(definition.Reward[currency]), currency.ToLowerInvariant());
+			}
+		}
+	}
+
+	private static Sprite Icon(BuildingDefinition building)
+	{
+		return building == null ? null : Sprite.Create(new Rect(0f, 0f, building.IconWidth, building.IconHeight));
+	}
+
+	private static string Name(BuildingDefinition building)
+	{
+		return building == null ? null : Localization.Get("building_" + building.Name);
+	}
+}
