@@ -142,7 +142,7 @@ public static class Program
 			}
 			List<string> parts = new List<string>();
 			UILabel label = go.GetComponent<UILabel>();
-			if(label != null)
+			if(label != null && label.text.Length > 0)
 			{
 				parts.Add("\"" + label.text.Replace("\n", " / ") + "\"");
 			}

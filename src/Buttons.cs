@@ -84,6 +84,8 @@ public class BuyMoreCurrencyButton : MonoBehaviour
 		set
 		{
 			this.data = value;
+			// Named after its product, so each pack can be told apart.
+			this.name = value.Id;
 			this.AmountLabel.text = CIGUtilities.PriceText(new LanvoRix.Currencies { { value.Currency, value.Amount } });
 			this.PriceLabel.text = value.Price;
 		}

@@ -139,6 +139,7 @@ public class CIGStart : SingletonMonobehaviour<CIGStart>
 			v.BuildingLabel2 = Add<UILabel>(v.BuildingIcon2.transform.parent.gameObject, "Label");
 		});
 		levelUp.CurrencyIcon.atlas = this.atlas;
+		levelUp.AvailableLabel.gameObject.AddComponent<UILocalize>().key = "level_up_available";
 		this.BuildMoreCashGoldPopup();
 	}
 
