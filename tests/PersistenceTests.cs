@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using IXBERO.Storage;
+using LanvoRix;
+using LanvoRix.Ads;
+using UnityEngine;
+using Xunit;
+
+public class PersistenceTests : GameTest
+{
+	private static string NewFolder()
+	{
+		return Path.Combine(Path.GetTempPath(), "persistence-" + System.Guid.NewGuid());
+	}
+
+	[Fact]
+	public void ProgressAndLanguageAreKeptByTheNextRun()
+	{
+		string data = NewFolder();
+		this.RunExample(data, "tap house1\nclick BuildingPopup/UpgradeButton\nclick BuildingPopup/SpeedupCashButton\nopen language\nclick LanguagePopup/Grid/nl\nquit\n");
+		string output = this.RunExample(data, "click LevelUpPopup/BlackOverlayButton\ntap house1\nshow\nquit\n");
+		Assert.Contains("HUD/LevelLabel: \"2\"", output.Substring(output.LastIndexOf("--- screen")));
+		Assert.Contains("HUD/MoneyLabel: \"2,700\"", output.Substring(output.LastIndexOf("--- screen")));
+		Assert.Contains("BuildingPopup/TitleLabel: \"Huis\"", output);
+	}
+
+	[Fact]
+	public void VideoRewardsOfTheDayAreKept()
+	{
+		string data = NewFolder();
+		this.Start(data);
+		Singleton<VideoRewards2Manager>.Instance.RecordReward();
+		EngineHost.Quit();
+		this.Start(data);
+		Assert.Equal(1, Singleton<VideoRewards2Manager>.Instance.RewardsToday);
+	}
+
+	[Fact]
+	public void OnlyANewValueRaisesValueChanged()
+	{
+		int changes = 0;
+		this.State.ValueChangedEvent += (key, oldValue, newValue) => changes++;
+		this.State.SetValue("Expansions", 1);
+		this.State.SetValue("Expansions", 1);
+		Assert.Equal(1, changes);
+		VideoRewards2Manager videos = Singleton<VideoRewards2Manager>.Instance;
+		videos.ValueChangedEvent += (key, oldValue, newValue) => changes++;
+		videos.SetValue("Count", 3);
+		videos.SetValue("Count", 3);
+		Assert.Equal(2, changes);
+	}
+
+	[Fact]
+	public void StorageReadsEachValueBackWithItsType()
+	{
+		Storage storage = Storage.Get(StorageLifecycle.Forever);
+		Dictionary<string, object> values = storage.GetDictionary("values");
+		values["string"] = "text";
+		values["bool"] = true;
+		values["int"] = 1;
+		values["long"] = 2L;
+		values["float"] = 1.5f;
+		values["double"] = 2.5;
+		values["decimal"] = 3.25m;
+		values["list"] = new List<object> { 4, "five", new Dictionary<string, object> { { "six", 6L } } };
+		storage.Sync();
+		typeof(Storage).GetField("storages", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Dictionary<StorageLifecycle, Storage>());
+		Dictionary<string, object> read = Storage.Get(StorageLifecycle.Forever).GetDictionary("values");
+		Assert.NotSame(values, read);
+		Assert.Equal(values.Count, read.Count);
+		foreach(string key in new[] { "string", "bool", "int", "long", "float", "double", "decimal" })
+		{
+			Assert.Equal(values[key], read[key]);
+		}
+		List<object> list = (List<object>)read["list"];
+		Assert.Equal(4, list[0]);
+		Assert.Equal(6L, ((Dictionary<string, object>)list[2])["six"]);
+	}
+
+	[Fact]
+	public void SettingsComeFromTheirAssetAndAMissingOneGivesTheDefault()
+	{
+		Assert.Equal("com.example.citybuilder", CIGSettings.Instance.AppId);
+		Assert.Equal(12, CIGSettings.Instance.BuildVersion);
+		Assert.False(CIGSettings.Instance.IsChristmas);
+		Assert.False(Shown("HUD/Grid/ChristmasGifts"));
+		Assert.Equal("fallback", CIGSettings.Instance.GetSetting("Unknown", "fallback"));
+		Assert.Contains("Returning default value ('fallback') for setting 'Unknown'", this.Log.ToString());
+	}
+}
