@@ -166,7 +166,8 @@ public static class Program
 			{
 				parts.Add("[button" + (button.normalSprite.Length > 0 ? " " + button.normalSprite : string.Empty) + (button.isEnabled ? "]" : " disabled]"));
 			}
-			if(go.GetComponent<UIWidget>() != null && go.GetComponent<UIWidget>().GetType() == typeof(UIWidget))
+			UIWidget widget = go.GetComponent<UIWidget>();
+			if(widget != null && widget.GetType() == typeof(UIWidget))
 			{
 				parts.Add("marker at " + go.transform.position);
 			}

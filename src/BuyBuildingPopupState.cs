@@ -13,9 +13,8 @@ public class BuyBuildingPopupState : PopupBaseState
 	{
 		this.definition = definition;
 		this.OpenView();
-		Sprite icon = Sprite.Create(new Rect(0f, 0f, definition.IconWidth, definition.IconHeight));
 		string body = string.Format(Localization.Get("buy_building_body"), CIGUtilities.PriceText(definition.Price));
-		((BuyBuildingPopupView)this.View).SetInfo(Localization.Get("building_" + definition.Name), body, icon);
+		((BuyBuildingPopupView)this.View).SetInfo(definition.LocalName, body, definition.Icon);
 	}
 
 	public void BuyBuilding()

@@ -27,7 +27,7 @@ public class CIGBuilding : MonoBehaviour
 
 	public string LocalName
 	{
-		get { return Localization.Get("building_" + this.Definition.Name); }
+		get { return this.Definition.LocalName; }
 	}
 
 	public bool CanActivate
@@ -84,7 +84,7 @@ public class CIGBuilding : MonoBehaviour
 
 	public Sprite Icon
 	{
-		get { return Sprite.Create(new Rect(0f, 0f, this.Definition.IconWidth, this.Definition.IconHeight)); }
+		get { return this.Definition.Icon; }
 	}
 
 	// Stats grow with the level.
@@ -183,7 +183,7 @@ public class CIGBuilding : MonoBehaviour
 	/// </summary>
 	private void OnClick()
 	{
-		if(PopupBaseState.AnyOpen || GUIState.Get<HUDConfirmState>().Placing || GUIState.Get<HUDState>().TryDemolish(this))
+		if(!GUIState.Idle || GUIState.Get<HUDState>().TryDemolish(this))
 		{
 			return;
 		}

@@ -7,7 +7,7 @@ public class CIGExpansion : MonoBehaviour
 {
 	private void OnClick()
 	{
-		if(!PopupBaseState.AnyOpen && !GUIState.Get<HUDConfirmState>().Placing)
+		if(GUIState.Idle)
 		{
 			GUIState.Get<BuyExpansionPopupState>().OpenPopup(this);
 		}

@@ -14,7 +14,7 @@ public class CIGRatingRequestManager : RatingRequestManager
 
 	protected override bool IsRatingRequestPopupConvenient
 	{
-		get { return !PopupBaseState.AnyOpen && !GUIState.Get<HUDConfirmState>().Placing; }
+		get { return GUIState.Idle; }
 	}
 
 	protected override void ShowRatingRequestPopup(Action<bool> answerCallback)

@@ -20,6 +20,14 @@ public class GUIState : MonoBehaviour
 		return (T)state;
 	}
 
+	/// <summary>
+	/// No popup is open and no building is being placed, so the city takes taps.
+	/// </summary>
+	public static bool Idle
+	{
+		get { return !PopupBaseState.AnyOpen && !Get<HUDConfirmState>().Placing; }
+	}
+
 	protected static IEnumerable<GUIState> All
 	{
 		get { return states.Values; }

@@ -26,9 +26,10 @@ public class LanguagePopupState : PopupBaseState
 	public static void RestoreLanguage()
 	{
 		object code;
-		if(Storage.Get(StorageLifecycle.Forever).Root.TryGetValue(LanguageKey, out code) && Language.Get((string)code) != null)
+		Language language = Storage.Get(StorageLifecycle.Forever).Root.TryGetValue(LanguageKey, out code) ? Language.Get((string)code) : null;
+		if(language != null)
 		{
-			Localization.language = Language.Get((string)code).Name;
+			Localization.language = language.Name;
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using LanvoRix;
 using LanvoRix.ConfigModels;
-using UnityEngine;
 
 /// <summary>
 /// Shows a new level: the first two buildings it unlocks, or else its currency reward.
@@ -39,7 +38,7 @@ public class LevelUpPopupState : PopupBaseState
 		{
 			BuildingDefinition first = GameConfig.Instance.GetBuilding(definition.Buildings[0]);
 			BuildingDefinition second = definition.Buildings.Length > 1 ? GameConfig.Instance.GetBuilding(definition.Buildings[1]) : null;
-			view.ShowBuildings(title, Localization.Get("level_up_subtitle"), Icon(first), Name(first), Icon(second), Name(second));
+			view.ShowBuildings(title, Localization.Get("level_up_subtitle"), first.Icon, first.LocalName, second == null ? null : second.Icon, second == null ? null : second.LocalName);
 		}
 		else
 		{
@@ -48,15 +47,5 @@ public class LevelUpPopupState : PopupBaseState
 				view.ShowCurrency(title, Formatter.Instance.GameCurrency(definition.Reward[currency]), currency.ToLowerInvariant());
 			}
 		}
-	}
-
-	private static Sprite Icon(BuildingDefinition building)
-	{
-		return building == null ? null : Sprite.Create(new Rect(0f, 0f, building.IconWidth, building.IconHeight));
-	}
-
-	private static string Name(BuildingDefinition building)
-	{
-		return building == null ? null : Localization.Get("building_" + building.Name);
 	}
 }

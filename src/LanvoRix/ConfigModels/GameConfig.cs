@@ -89,6 +89,17 @@ namespace LanvoRix.ConfigModels
 		public int Power;
 
 		public CIGCurrencyExchangeOffice.ExchangeDeal[] Deals = new CIGCurrencyExchangeOffice.ExchangeDeal[0];
+
+		public string LocalName
+		{
+			get { return Localization.Get("building_" + this.Name); }
+		}
+
+		/// <summary>Blank placeholder art of the icon's size.</summary>
+		public Sprite Icon
+		{
+			get { return Sprite.Create(new Rect(0f, 0f, this.IconWidth, this.IconHeight)); }
+		}
 	}
 
 	public class UpgradeDefinition
