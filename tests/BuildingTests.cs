@@ -6,11 +6,6 @@ using Xunit;
 
 public class BuildingTests : GameTest
 {
-	private static CIGBuilding Building(string name)
-	{
-		return CIGStart.Instance.City.Find(name).GetComponent<CIGBuilding>();
-	}
-
 	[Fact]
 	public void TappingAHouseShowsItsPopup()
 	{

@@ -1,4 +1,3 @@
-using System.IO;
 using Billing;
 using UnityEngine;
 using Xunit;
@@ -8,7 +7,7 @@ public class EconomyTests : GameTest
 	[Fact]
 	public void ExpansionsCostTheirPriceInEitherCurrencyAndAreKept()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "expansions-" + System.Guid.NewGuid());
+		string data = NewDataFolder();
 		this.Start(data);
 		Click("expansion1");
 		Assert.Equal("Buy for 5 gold", Text("BuyExpansionPopup/GoldLabel"));

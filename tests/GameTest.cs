@@ -52,7 +52,7 @@ public abstract class GameTest
 	private void ForgetProcess(string dataPath)
 	{
 		EngineHost.Reset(dataPath);
-		typeof(Storage).GetField("storages", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Collections.Generic.Dictionary<StorageLifecycle, Storage>());
+		ForgetStorage();
 		typeof(Singleton<VideoRewards2Manager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(Singleton<DefaultVideoManager>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Localization.language = "English";
@@ -60,6 +60,24 @@ public abstract class GameTest
 		CIGBuilding.ShowLevels = false;
 		Console.SetOut(this.Log);
 		Console.SetError(this.Log);
+	}
+
+	/// <summary>
+	/// Drops the storage held in memory, so the next Get reads the files.
+	/// </summary>
+	protected static void ForgetStorage()
+	{
+		typeof(Storage).GetField("storages", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Collections.Generic.Dictionary<StorageLifecycle, Storage>());
+	}
+
+	protected static string NewDataFolder()
+	{
+		return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
+	}
+
+	protected static CIGBuilding Building(string name)
+	{
+		return CIGStart.Instance.City.Find(name).GetComponent<CIGBuilding>();
 	}
 
 	protected static Transform Find(string path)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using LanvoRix;
 using LanvoRix.Ads;
 using UnityEngine;
@@ -10,7 +9,7 @@ public class HUDTests : GameTest
 	[Fact]
 	public void ExampleShowsTheStartingHUD()
 	{
-		string output = this.RunExample(Path.Combine(Path.GetTempPath(), "hud-" + System.Guid.NewGuid()), "show\nquit\n");
+		string output = this.RunExample(NewDataFolder(), "show\nquit\n");
 		Assert.Contains("HUD/LevelLabel: \"1\"", output);
 		Assert.Contains("HUD/LevelProgressLabel: \"0%\"", output);
 		Assert.Contains("HUD/MoneyLabel: \"5,000\"", output);
@@ -109,7 +108,7 @@ public class HUDTests : GameTest
 		Click("BuildingPopup/UpgradeButton");
 		Click("HUD/SpeedUpTimeButton");
 		Wait(121f);
-		Assert.Equal(2, CIGStart.Instance.City.Find("house1").GetComponent<CIGBuilding>().CurrentLevel);
+		Assert.Equal(2, Building("house1").CurrentLevel);
 	}
 
 	[Fact]
@@ -130,7 +129,7 @@ public class HUDTests : GameTest
 	[Fact]
 	public void QuitTutorialHidesArrowAndButtonForGood()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "tutorial-" + System.Guid.NewGuid());
+		string data = NewDataFolder();
 		this.Start(data);
 		Assert.True(Shown("HUD/AttentionArrow"));
 		Click("HUD/QuitTutorialButton");

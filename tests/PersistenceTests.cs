@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using IXBERO.Storage;
 using LanvoRix;
 using LanvoRix.Ads;
@@ -9,15 +7,10 @@ using Xunit;
 
 public class PersistenceTests : GameTest
 {
-	private static string NewFolder()
-	{
-		return Path.Combine(Path.GetTempPath(), "persistence-" + System.Guid.NewGuid());
-	}
-
 	[Fact]
 	public void ProgressAndLanguageAreKeptByTheNextRun()
 	{
-		string data = NewFolder();
+		string data = NewDataFolder();
 		this.RunExample(data, "tap house1\nclick BuildingPopup/UpgradeButton\nclick BuildingPopup/SpeedupCashButton\nopen language\nclick LanguagePopup/Grid/nl\nquit\n");
 		string output = this.RunExample(data, "click LevelUpPopup/BlackOverlayButton\ntap house1\nshow\nquit\n");
 		Assert.Contains("HUD/LevelLabel: \"2\"", output.Substring(output.LastIndexOf("--- screen")));
@@ -28,7 +21,7 @@ public class PersistenceTests : GameTest
 	[Fact]
 	public void VideoRewardsOfTheDayAreKept()
 	{
-		string data = NewFolder();
+		string data = NewDataFolder();
 		this.Start(data);
 		Singleton<VideoRewards2Manager>.Instance.RecordReward();
 		EngineHost.Quit();
@@ -65,7 +58,7 @@ public class PersistenceTests : GameTest
 		values["decimal"] = 3.25m;
 		values["list"] = new List<object> { 4, "five", new Dictionary<string, object> { { "six", 6L } } };
 		storage.Sync();
-		typeof(Storage).GetField("storages", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Dictionary<StorageLifecycle, Storage>());
+		ForgetStorage();
 		Dictionary<string, object> read = Storage.Get(StorageLifecycle.Forever).GetDictionary("values");
 		Assert.NotSame(values, read);
 		Assert.Equal(values.Count, read.Count);

@@ -1,4 +1,3 @@
-using System.IO;
 using LanvoRix;
 using UnityEngine;
 using Xunit;
@@ -31,7 +30,7 @@ public class PopupTests : GameTest
 	[Fact]
 	public void AChosenLanguageSwitchesTheTextsAndIsKept()
 	{
-		string data = Path.Combine(Path.GetTempPath(), "language-" + System.Guid.NewGuid());
+		string data = NewDataFolder();
 		this.Start(data);
 		GUIState.Get<LanguagePopupState>().OpenPopup();
 		Assert.True(Shown("LanguagePopup/Grid/en") && Shown("LanguagePopup/Grid/nl"));

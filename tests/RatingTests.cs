@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using IXBERO.Networking;
 using IXBERO.Storage;
 using LanvoRix;
@@ -8,7 +7,7 @@ using Xunit;
 
 public class RatingTests : GameTest
 {
-	private readonly string data = Path.Combine(Path.GetTempPath(), "rating-" + Guid.NewGuid());
+	private readonly string data = NewDataFolder();
 
 	public RatingTests()
 	{
