@@ -16,11 +16,27 @@ public static class AccountCommand
 		account.LinkEvent += (ok, message, code) => Console.WriteLine("LinkEvent " + ok + " " + message + " " + code);
 		account.PlayerLoginEvent += (ok, message, code) => Console.WriteLine("PlayerLoginEvent " + ok + " " + message + " " + code);
 		account.LoginLostEvent += () => Console.WriteLine("LoginLostEvent");
+		// The game's account screen asks the rules before it sends anything.
+		if(!account.IsValidPlayername(name) || !account.IsValidPassword(password))
+		{
+			Console.WriteLine(account.IsValidPlayername(name) ? "Invalid password: 5 characters or more" : "Invalid player name: 3 to 25 characters, none of {}()[]");
+			return;
+		}
 		// Offline there is no point going on once the install cannot register.
 		if(account.IsInstallRegistered || Finish(account.RegisterInstall()) == HttpCodes.HTTP_OK)
 		{
+			int created = Finish(account.CreatePlayerName(name, password));
+			// The server lost the install kept here: as the client warns, a new one is made.
+			if(created == 404)
+			{
+				account.ClearInstall();
+				if(Finish(account.RegisterInstall()) == HttpCodes.HTTP_OK)
+				{
+					created = Finish(account.CreatePlayerName(name, password));
+				}
+			}
 			// A name already taken may be this player's own: log in with it and link this install.
-			if(Finish(account.CreatePlayerName(name, password)) == 409)
+			if(created == 409)
 			{
 				Finish(account.LinkToPlayerName(name, password));
 			}

@@ -236,3 +236,18 @@ public class AccountTests
 		Assert.Equal(new[] { "404 gone", "0 no internet :oops" }, this.Api("/error", "/text"));
 	}
 }
+
+public class AccountCommandTests : GameTest
+{
+	[Fact]
+	public void TheCommandAsksTheRulesAndReplacesAnInstallTheServerLost()
+	{
+		string data = NewDataFolder();
+		Assert.Contains("Invalid password", this.RunExample(data, "account erin abcd\nquit\n"));
+		this.RunExample(data, "account carol secret3\nquit\n");
+		string output = this.RunExample(data, "account carol secret3\nquit\n");
+		output = output.Substring(output.LastIndexOf("Install not found"));
+		Assert.Contains("CreatePlayerEvent True", output);
+		Assert.Contains("PlayerName carol", output);
+	}
+}

@@ -102,4 +102,17 @@ public class CoroutineTests
 		EngineHost.Frame(0.5f);
 		Assert.True(seconds && condition);
 	}
+
+	[Fact]
+	public void AConditionWaitWithIntervalsChecksOnceAFrameUntilItHolds()
+	{
+		bool flag = false, done = false;
+		Timing.Run(Yielding(Wait.UntilTrue(() => flag, 0.2), () => done = true));
+		EngineHost.Run(1f);
+		Assert.False(done);
+		flag = true;
+		EngineHost.Frame(0.1f);
+		EngineHost.Frame(0.1f);
+		Assert.True(done);
+	}
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace IXBERO.Scheduling
 {
 	/// <summary>
-	/// Game time, and coroutines whose yields mean: a double, wait until time reaches it; null,
+	/// Game time, and coroutines whose yields mean: a double, wait at least a frame until time reaches it; null,
 	/// the next frame; an IEnumerator, run it first; a Func&lt;bool&gt;, wait until it is true.
 	/// </summary>
 	public static class Timing
@@ -31,12 +31,14 @@ namespace IXBERO.Scheduling
 			while(routine.MoveNext())
 			{
 				object yielded = routine.Current;
+				// A time already reached still waits a frame, so a loop of waits cannot spin.
 				if(yielded is double)
 				{
-					while(time < (double)yielded)
+					do
 					{
 						yield return null;
 					}
+					while(time < (double)yielded);
 				}
 				else if(yielded is IEnumerator)
 				{
