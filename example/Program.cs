@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using IXBERO.Networking;
+using LanvoRix;
+using LanvoRix.Ads;
 using LanvoRix.ConfigModels;
 using UnityEngine;
 
@@ -74,11 +76,14 @@ public static class Program
 		case "token":
 			EdwinServerEventHandler.HandleEventToken(words[1]);
 			break;
+		case "video":
+			Singleton<DefaultVideoManager>.Instance.MakeVideoAvailable();
+			break;
 		case "account":
 			AccountCommand.Run(CIGStart.Instance, CIGSettings.Instance.GameId, CIGSettings.Instance.BuildVersion, words[1], words[2]);
 			break;
 		default:
-			Console.WriteLine("Commands: show, tap NAME, drag NAME DX DY, click PATH, wait SECONDS, open buybuilding NAME, open language, token TOKEN, account NAME PASSWORD, quit");
+			Console.WriteLine("Commands: show, tap NAME, drag NAME DX DY, click PATH, wait SECONDS, open buybuilding NAME, open language, token TOKEN, video, account NAME PASSWORD, quit");
 			break;
 		}
 	}

@@ -11,14 +11,14 @@ public class CIGCurrencyExchangeOffice : CIGBuilding
 
 		public Currencies Gives = new Currencies();
 
-		/// <summary>The office's level from which the deal can be used.</summary>
+		/// <summary>The player's level from which the deal can be used.</summary>
 		public int Level = 1;
 
 		public bool Active;
 	}
 
 	/// <summary>
-	/// The deals of the definition, active by this office's level.
+	/// The deals of the definition, active by the player's level.
 	/// </summary>
 	public ExchangeDeal[] Deals
 	{
@@ -28,7 +28,7 @@ public class CIGCurrencyExchangeOffice : CIGBuilding
 			for(int i = 0; i < deals.Length; i++)
 			{
 				ExchangeDeal deal = this.Definition.Deals[i];
-				deals[i] = new ExchangeDeal { Takes = deal.Takes, Gives = deal.Gives, Level = deal.Level, Active = this.CurrentLevel >= deal.Level };
+				deals[i] = new ExchangeDeal { Takes = deal.Takes, Gives = deal.Gives, Level = deal.Level, Active = CIGGameState.Instance.Level >= deal.Level };
 			}
 			return deals;
 		}

@@ -1,4 +1,5 @@
 using Billing;
+using LanvoRix;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,15 @@ public class EconomyTests : GameTest
 		Click("CurrencyExchangeOfficePopup/Grid/1ExchangeButton");
 		Assert.Equal(2m, this.Balance("Gold"));
 		Assert.False(Find("CurrencyExchangeOfficePopup/Grid/1ExchangeButton").GetComponent<UIButton>().isEnabled);
+		// The player's level opens the next deal.
+		this.State.Earn(new Currencies { { "XP", 100m } });
+		GUIState.Get<CurrencyExchangeOfficePopupState>().OpenPopup((CIGCurrencyExchangeOffice)Building("exchangeoffice1"));
+		EngineHost.Frame(0.02f);
+		Click("CurrencyExchangeOfficePopup/Grid/1ExchangeButton");
+		Assert.Equal(4800m, this.Balance("Cash"));
+		Assert.Equal(1m, this.Balance("Gold"));
+		Assert.True(Shown("CurrencyExchangeOfficePopup/Grid/2ExchangeButton"));
+		Assert.False(Find("CurrencyExchangeOfficePopup/Grid/2ExchangeButton").GetComponent<UIButton>().isEnabled);
 	}
 
 	[Fact]

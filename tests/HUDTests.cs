@@ -7,14 +7,16 @@ using Xunit;
 public class HUDTests : GameTest
 {
 	[Fact]
-	public void ExampleShowsTheStartingHUD()
+	public void ExampleShowsTheStartingHUDAndAReadyVideo()
 	{
-		string output = this.RunExample(NewDataFolder(), "show\nquit\n");
+		string output = this.RunExample(NewDataFolder(), "video\nshow\nquit\n");
 		Assert.Contains("HUD/LevelLabel: \"1\"", output);
 		Assert.Contains("HUD/LevelProgressLabel: \"0%\"", output);
 		Assert.Contains("HUD/MoneyLabel: \"5,000\"", output);
 		Assert.Contains("HUD/PopulationLabel: \"30/30\"", output);
 		Assert.Contains("house1: building at (0, 0)", output);
+		// An ad network has a video ready: the HUD offers it.
+		Assert.Contains("HUD/Grid/2WatchVideoAds: [button]", output);
 	}
 
 	[Fact]

@@ -1,5 +1,5 @@
-// Stand-in for the video ad service, which is not rebuilt: no video is available unless a
-// test's own call makes one available, and only that one is reported watched.
+// Stand-in for the video ad service, which is not rebuilt: no video is available unless the
+// host or a test makes one available, and only that one is reported watched.
 using System;
 
 namespace LanvoRix.Ads
@@ -8,7 +8,7 @@ namespace LanvoRix.Ads
 	{
 		public bool VideoAvailable { get; private set; }
 
-		/// <summary>Only a test calls this.</summary>
+		/// <summary>Only the host or a test calls this.</summary>
 		public void MakeVideoAvailable()
 		{
 			this.VideoAvailable = true;
