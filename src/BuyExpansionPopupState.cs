@@ -34,6 +34,7 @@ public class BuyExpansionPopupState : PopupBaseState
 		if(this.Pay(price))
 		{
 			this.GameState.Expansions++;
+			this.GameState.SetExpansionBought(this.expansion.name);
 			this.expansion.Unlock();
 		}
 	}

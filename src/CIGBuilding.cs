@@ -137,6 +137,44 @@ public class CIGBuilding : MonoBehaviour
 		return building;
 	}
 
+	/// <summary>
+	/// A placed building as Load makes it again, with the time its upgrade has left.
+	/// </summary>
+	public Dictionary<string, object> Save()
+	{
+		return new Dictionary<string, object>
+		{
+			{ "Name", this.name },
+			{ "Building", this.Definition.Name },
+			{ "X", this.transform.position.x },
+			{ "Y", this.transform.position.y },
+			{ "Flipped", this.transform.localScale.x < 0f },
+			{ "Level", this.CurrentLevel },
+			{ "UpgradeTimeLeft", this.IsUpgrading ? this.upgradeEnd - Time.time : 0f }
+		};
+	}
+
+	/// <summary>
+	/// The building that Save kept; its upgrade goes on for the time it had left.
+	/// </summary>
+	public static CIGBuilding Load(Dictionary<string, object> saved, Transform city)
+	{
+		CIGBuilding building = Create(GameConfig.Instance.GetBuilding((string)saved["Building"]), city, new Vector3((float)saved["X"], (float)saved["Y"], 0f));
+		building.name = (string)saved["Name"];
+		building.Activated = true;
+		building.CurrentLevel = (int)saved["Level"];
+		building.UpdateLevelLabel();
+		if((bool)saved["Flipped"])
+		{
+			building.Flip();
+		}
+		if((float)saved["UpgradeTimeLeft"] > 0f)
+		{
+			building.upgradeEnd = Time.time + (float)saved["UpgradeTimeLeft"];
+		}
+		return building;
+	}
+
 	public void StartUpgrade()
 	{
 		this.upgradeEnd = Time.time + this.NextUpgrade.Duration;

@@ -1,10 +1,11 @@
+using System.Collections.Generic;
 using IXBERO.Storage;
 using LanvoRix;
 using LanvoRix.ConfigModels;
 
 /// <summary>
-/// The player's progress: level, balance (Cash, Gold and XP), expansions, achievements looked at
-/// and the tutorial. Every change raises ValueChangedEvent with its key.
+/// The player's progress: level, balance (Cash, Gold and XP), the city, expansions, achievements
+/// looked at and the tutorial. Every change raises ValueChangedEvent with its key.
 /// </summary>
 public class CIGGameState : AbstractState<CIGGameState>
 {
@@ -40,6 +41,25 @@ public class CIGGameState : AbstractState<CIGGameState>
 	{
 		get { return this.GetValue<int>("Expansions", 0); }
 		set { this.SetValue("Expansions", value); }
+	}
+
+	/// <summary>
+	/// The city's placed buildings as CIGBuilding.Save gives them; null until the first sync.
+	/// </summary>
+	public List<object> City
+	{
+		get { return this.GetValue<List<object>>("City", null); }
+		set { this.SetValue("City", value); }
+	}
+
+	public bool IsExpansionBought(string plot)
+	{
+		return this.GetValue<bool>("Bought." + plot, false);
+	}
+
+	public void SetExpansionBought(string plot)
+	{
+		this.SetValue("Bought." + plot, true);
 	}
 
 	/// <summary>

@@ -82,11 +82,26 @@ public class CIGStart : SingletonMonobehaviour<CIGStart>
 
 	private void OnApplicationQuit()
 	{
+		// A building still being placed ends as cancel would, so a bought one is refunded.
+		HUDConfirmState placement = GUIState.Get<HUDConfirmState>();
+		if(placement.Placing)
+		{
+			placement.CancelClicked();
+		}
 		Sync();
 	}
 
 	private static void Sync()
 	{
+		List<object> city = new List<object>();
+		foreach(CIGBuilding building in CIGBuilding.InCity())
+		{
+			if(building.Activated)
+			{
+				city.Add(building.Save());
+			}
+		}
+		CIGGameState.Instance.City = city;
 		Storage.Get(StorageLifecycle.Player).Sync();
 		Storage.Get(StorageLifecycle.Forever).Sync();
 	}
@@ -95,13 +110,29 @@ public class CIGStart : SingletonMonobehaviour<CIGStart>
 	{
 		GameConfig config = GameConfig.Instance;
 		this.City = new GameObject("City").transform;
-		foreach(CityBuilding entry in config.City)
+		List<object> saved = CIGGameState.Instance.City;
+		// Only a new game starts with the data asset's city.
+		if(saved == null)
 		{
-			CIGBuilding.Create(config.GetBuilding(entry.Building), this.City, new Vector3(entry.X, entry.Y, 0f)).Activated = true;
+			foreach(CityBuilding entry in config.City)
+			{
+				CIGBuilding.Create(config.GetBuilding(entry.Building), this.City, new Vector3(entry.X, entry.Y, 0f)).Activated = true;
+			}
+		}
+		else
+		{
+			foreach(object building in saved)
+			{
+				CIGBuilding.Load((Dictionary<string, object>)building, this.City);
+			}
 		}
 		// Bought expansions are part of the city; the rest stay plots to tap.
-		for(int i = CIGGameState.Instance.Expansions; i < config.ExpansionPrices.Length; i++)
+		for(int i = 0; i < config.ExpansionPrices.Length; i++)
 		{
+			if(CIGGameState.Instance.IsExpansionBought("expansion" + (i + 1)))
+			{
+				continue;
+			}
 			GameObject plot = Child(this.City.gameObject, "expansion" + (i + 1));
 			plot.transform.position = new Vector3(-200f - 200f * i, 0f, 0f);
 			plot.AddComponent<CIGExpansion>();

@@ -28,6 +28,11 @@ public class HUDConfirmState : GUIState
 
 	public void StartPlacement(CIGBuilding building, Currencies refund)
 	{
+		// A placement still running ends as cancel would, so no bought building is left unpaid-back.
+		if(this.Placing)
+		{
+			this.CancelClicked();
+		}
 		this.building = building;
 		this.refund = refund;
 		this.startPosition = building.transform.position;

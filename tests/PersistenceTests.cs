@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using IXBERO.Storage;
 using LanvoRix;
 using LanvoRix.Ads;
+using LanvoRix.ConfigModels;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,47 @@ public class PersistenceTests : GameTest
 		Assert.Contains("HUD/LevelLabel: \"2\"", output.Substring(output.LastIndexOf("--- screen")));
 		Assert.Contains("HUD/MoneyLabel: \"2,700\"", output.Substring(output.LastIndexOf("--- screen")));
 		Assert.Contains("BuildingPopup/TitleLabel: \"Huis\"", output);
+	}
+
+	[Fact]
+	public void TheCityIsKeptByTheNextRun()
+	{
+		string data = NewDataFolder();
+		this.Start(data);
+		Click("house1");
+		Click("BuildingPopup/UpgradeButton");
+		Wait(200f);
+		Click("BuildingPopup/BlackOverlayButton");
+		Click("house2");
+		Click("BuildingPopup/DestroyButton");
+		Click("house3");
+		Click("BuildingPopup/RelocateButton");
+		Find("house3").gameObject.SendMessage("OnDrag", new Vector2(50f, 30f));
+		Click("HUDConfirm/flipButton");
+		Click("HUDConfirm/okButton");
+		Click("expansion3");
+		Click("BuyExpansionPopup/BuyWithCashButton");
+		// Bought buildings left unplaced, by a second purchase or by quitting, are refunded.
+		for(int i = 0; i < 2; i++)
+		{
+			GUIState.Get<BuyBuildingPopupState>().OpenPopup(GameConfig.Instance.GetBuilding("house"));
+			Click("BuyBuildingPopup/BuildButton");
+		}
+		EngineHost.Quit();
+		this.Start(data);
+		Assert.Null(Find("house2"));
+		Assert.Null(Find("house4"));
+		Assert.Equal(new Vector3(250f, 30f, 0f), Find("house3").position);
+		Assert.Equal(-1f, Find("house3").localScale.x);
+		Assert.Null(Find("expansion3"));
+		Assert.NotNull(Find("expansion1"));
+		Assert.Equal(2700m, this.Balance("Cash"));
+		// The upgrade goes on with the time it had left.
+		Assert.InRange(Building("house1").UpgradeTimeLeft, 995.0, 1000.0);
+		Wait(1000f);
+		EngineHost.Quit();
+		this.Start(data);
+		Assert.Equal(2, Building("house1").CurrentLevel);
 	}
 
 	[Fact]
