@@ -150,7 +150,7 @@ public class CIGBuilding : MonoBehaviour
 			{ "Y", this.transform.position.y },
 			{ "Flipped", this.transform.localScale.x < 0f },
 			{ "Level", this.CurrentLevel },
-			{ "UpgradeTimeLeft", this.IsUpgrading ? this.upgradeEnd - Time.time : 0f }
+			{ "UpgradeTimeLeft", (float)this.UpgradeTimeLeft }
 		};
 	}
 

@@ -129,11 +129,12 @@ public class CIGStart : SingletonMonobehaviour<CIGStart>
 		// Bought expansions are part of the city; the rest stay plots to tap.
 		for(int i = 0; i < config.ExpansionPrices.Length; i++)
 		{
-			if(CIGGameState.Instance.IsExpansionBought("expansion" + (i + 1)))
+			string name = "expansion" + (i + 1);
+			if(CIGGameState.Instance.IsExpansionBought(name))
 			{
 				continue;
 			}
-			GameObject plot = Child(this.City.gameObject, "expansion" + (i + 1));
+			GameObject plot = Child(this.City.gameObject, name);
 			plot.transform.position = new Vector3(-200f - 200f * i, 0f, 0f);
 			plot.AddComponent<CIGExpansion>();
 		}

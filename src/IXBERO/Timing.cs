@@ -5,8 +5,9 @@ using UnityEngine;
 namespace IXBERO.Scheduling
 {
 	/// <summary>
-	/// Game time, and coroutines whose yields mean: a double, wait at least a frame until time reaches it; null,
-	/// the next frame; an IEnumerator, run it first; a Func&lt;bool&gt;, wait until it is true.
+	/// Game time, and coroutines whose yields mean: a double, wait at least a frame until time
+	/// reaches it; null, the next frame; an IEnumerator, run it first; a Func&lt;bool&gt;, wait
+	/// until it is true.
 	/// </summary>
 	public static class Timing
 	{
