@@ -108,6 +108,14 @@ public class AccountTests
 		Run(account.LinkToPlayerName("alice", "wrong"));
 		Assert.Equal("login False 401", events[events.Count - 1]);
 		Assert.False(account.IsPlayerLoggedIn);
+		// Beside an install login to the same address, the wrong password still gets its own reply.
+		events.Clear();
+		account = new QuanoTroController(this.runner, "game", 7);
+		account.PlayerLoginEvent += (ok, message, code) => events.Add("login " + ok + " " + code);
+		ICoroutineTask create = account.CreatePlayerName("bob", "secret");
+		Run(account.LinkToPlayerName("alice", "wrong"));
+		Assert.Equal("login False 401", events[0]);
+		Run(create).CheckForException();
 	}
 
 	[Fact]
@@ -199,7 +207,7 @@ public class AccountTests
 	}
 
 	[Fact]
-	public void BadSecretFailsLogin()
+	public void BadSecretOrTokenTypeFailsLogin()
 	{
 		QuanoTroController account;
 		OAuthController oauth = this.OAuth(out account);
@@ -208,6 +216,11 @@ public class AccountTests
 		oauth.LoginInstall(account.InstallUuid, "bad", "read-write");
 		Until(() => failed != 0);
 		Assert.Equal(401, failed);
+		failed = -1;
+		EngineHost.Serve("accounts.example", (method, url, body) => (200, "{\"token_type\":\"mac\"}"));
+		oauth.LoginInstall(account.InstallUuid, account.InstallSecret, "read-write");
+		Until(() => failed != -1);
+		Assert.Equal(0, failed);
 	}
 
 	// ApiController

@@ -104,7 +104,7 @@ public class CoroutineTests
 	}
 
 	[Fact]
-	public void AConditionWaitWithIntervalsChecksOnceAFrameUntilItHolds()
+	public void AConditionWaitWithIntervalsChecksEachIntervalUntilItHolds()
 	{
 		bool flag = false, done = false;
 		Timing.Run(Yielding(Wait.UntilTrue(() => flag, 0.2), () => done = true));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using IXBERO.Networking;
 using IXBERO.Storage;
 using LanvoRix;
@@ -58,12 +59,23 @@ public class RatingTests : GameTest
 	[Fact]
 	public void OnceAskedItWaitsSevenDaysAlsoAfterARestart()
 	{
-		EdwinServerEventHandler.HandleEventToken("first");
-		Assert.True(this.LevelUpAsks());
-		EngineHost.Quit();
-		this.Start(this.data);
-		Wait(61f);
-		EdwinServerEventHandler.HandleEventToken("second");
-		Assert.False(this.LevelUpAsks(40f));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			EdwinServerEventHandler.HandleEventToken("first");
+			Assert.True(this.LevelUpAsks());
+			EngineHost.Quit();
+			// The device's culture changes between the two runs.
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			this.Start(this.data);
+			Wait(61f);
+			EdwinServerEventHandler.HandleEventToken("second");
+			Assert.False(this.LevelUpAsks(40f));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using IXBERO.Core;
 using IXBERO.Scheduling;
@@ -47,9 +48,9 @@ namespace LanvoRix {
 				if (rootDict.ContainsKey(LastShownKey))
 				{
 					string dateString = (string)rootDict[LastShownKey];
-					// The setter stores the value as text with DateTime.ToString, so it is read
-					// back by parsing.
-					DateTime lastShown = DateTime.Parse(dateString);
+					// The setter stores the value as round-trip text in the invariant culture, so
+					// it reads back the same whatever culture the device has now.
+					DateTime lastShown = DateTime.Parse(dateString, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 					return lastShown;
 				}
 				
@@ -59,7 +60,7 @@ namespace LanvoRix {
 			set
 			{
 				// use fabric directly in order to have a faster access to the storage
-				Storage.Get(LocalStorageLifecycle).Root[LastShownKey] = value.ToString();
+				Storage.Get(LocalStorageLifecycle).Root[LastShownKey] = value.ToString("o", CultureInfo.InvariantCulture);
 			}			
 		}
 		
@@ -284,6 +285,13 @@ namespace LanvoRix {
 		
 		private void HandleRecievedNewEventToken(string token)
 		{
+			// Once the owner is destroyed, let go of the static event so this manager can be
+			// collected.
+			if (_anyMB == null)
+			{
+				EdwinServerEventHandler.RecievedNewNonRegisteredEventToken -= HandleRecievedNewEventToken;
+				return;
+			}
 			Debug.Log("Recieved new event token! Token: " + token);
 			// Every new event token marks the player as interesting, including one after a
 			// decline.

@@ -18,8 +18,9 @@ namespace LanvoRix
     
         public static IEnumerator UntilTrue(Func<bool> isDone, double intervals)
         {
-            // isDone is checked before every yield. If it is already true, nothing is yielded.
-            while (!isDone()) { yield return intervals; }
+            // isDone is checked before every yield, then again an interval later. If it is already
+            // true, nothing is yielded.
+            while (!isDone()) { yield return Timing.time + intervals; }
         }
         
         public static IEnumerator UnityUntilTrue(Func<bool> isDone)

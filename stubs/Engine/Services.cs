@@ -41,10 +41,22 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath { get; internal set; }
 
+		public static RuntimePlatform platform
+		{
+			get { return OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer; }
+		}
+
 		public static void OpenURL(string url)
 		{
 			Debug.Log("OpenURL: " + url);
 		}
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXPlayer,
+		WindowsPlayer,
+		LinuxPlayer
 	}
 
 	public enum DeviceType

@@ -275,6 +275,8 @@ namespace LanvoRix.QuanoTro
                     UnityEngine.Debug.LogWarning("OAuth server returned unexpected token type: " + json.GetString("token_type"));
 
                     _loginBusy[type] = false;
+                    // Code 0, as OAuthRequest reports a wrong token type.
+                    FireLoginFailedEvent(type, 0, "OAuth server returned unexpected token type: " + json.GetString("token_type"), grantType);
 
                     return;
                 }
@@ -335,11 +337,10 @@ namespace LanvoRix.QuanoTro
     public class OAuthRequest : ICoroutineTask, ICoroutineTask<OAuthRequest.OAuthResponse>
     {
         /// <summary>
-        /// Shared by all instances, with one entry per endpoint URL. If a request to the same
-        /// endpoint is still running, the constructor takes it over instead of sending its own. A
-        /// second login to that endpoint then gets the first caller's response, whatever
-        /// credentials it passed. Finished entries stay until the next request to that endpoint
-        /// replaces them.
+        /// Shared by all instances, with one entry per endpoint URL and credentials. If the same
+        /// login is still running, the constructor takes it over instead of sending its own; a
+        /// login with other credentials sends its own. Finished entries stay until the next
+        /// request with that key replaces them.
         /// </summary>
         private static Dictionary<string, HttpRequest> _busy = new Dictionary<string, HttpRequest>();
 
@@ -356,9 +357,10 @@ namespace LanvoRix.QuanoTro
 
         private OAuthRequest(string endPoint, string username, string password, string scope)
         {
-            if (IsBusy(endPoint))
+            string key = endPoint + "\n" + scope + "\n" + username + "\n" + password;
+            if (IsBusy(key))
             {
-                _request = _busy[endPoint];
+                _request = _busy[key];
             }
             else
             {
@@ -374,15 +376,16 @@ namespace LanvoRix.QuanoTro
                 Dictionary<string, string> headers = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 
                 _request = HttpRequest.Post(url, form.data, headers);
-                _busy[endPoint] = _request;
+                _busy[key] = _request;
             }
         }
 
         private OAuthRequest(string endPoint, string refreshToken, string scope)
         {
-            if (IsBusy(endPoint))
+            string key = endPoint + "\n" + scope + "\n" + refreshToken;
+            if (IsBusy(key))
             {
-                _request = _busy[endPoint];
+                _request = _busy[key];
             }
             else
             {
@@ -397,7 +400,7 @@ namespace LanvoRix.QuanoTro
                 Dictionary<string, string> headers = new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 
                 _request = HttpRequest.Post(url, form.data, headers);
-                _busy[endPoint] = _request;
+                _busy[key] = _request;
             }
         }
 
@@ -509,12 +512,12 @@ namespace LanvoRix.QuanoTro
         }
 
         /// <summary>
-        /// Only an unfinished request counts. A completed entry for the endpoint is ignored and
-        /// gets overwritten.
+        /// Only an unfinished request counts. A completed entry for the key is ignored and gets
+        /// overwritten.
         /// </summary>
-        private bool IsBusy(string endPoint)
+        private bool IsBusy(string key)
         {
-            return _busy.ContainsKey(endPoint) && _busy[endPoint].IsDone == false;
+            return _busy.ContainsKey(key) && _busy[key].IsDone == false;
         }
 
         public class OAuthResponse
@@ -866,7 +869,7 @@ namespace LanvoRix.QuanoTro
                 else
                 {
                     // treat any error as if we are not logged in
-                    _playerAccessToken = new AccessToken();
+                    _installAccessToken = new AccessToken();
 
                     // Only a body code 404 with error 408 is logged as a warning instead of an
                     // error. The exception is thrown either way.
@@ -1231,7 +1234,7 @@ namespace LanvoRix.QuanoTro
 
         private JSONValue jsonDeviceInfo()
         {
-            return new JSONValue(new JSONObject{ {"devicePlatform", new JSONValue(SystemInfo.deviceModel)},
+            return new JSONValue(new JSONObject{ {"devicePlatform", new JSONValue(Application.platform.ToString())},
                                                  {"deviceHardware", new JSONValue(SystemInfo.deviceModel)},
                                                  {"deviceOs",       new JSONValue(SystemInfo.operatingSystem)},
                                                  {"deviceType",     new JSONValue(SystemInfo.deviceType.ToString())}});
