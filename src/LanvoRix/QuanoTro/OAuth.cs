@@ -35,7 +35,8 @@ namespace LanvoRix.QuanoTro
         // events are sent when logins succeed or fail. 
         public event Action<AccessToken, string, string> PlayerLoginEvent;
         /// <summary>
-        /// Arguments: failure code (0 when the body was not JSON), message, grant-type constant.
+        /// Arguments: failure code (0 when the body was not JSON or had another token type),
+        /// message, grant-type constant.
         /// </summary>
         public event Action<int, string, string>        PlayerLoginFailedEvent;
 
