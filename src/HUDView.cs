@@ -231,34 +231,34 @@ public class HUDView : GUIView
 
 	public void UpdateLevelProgress(CIGGameState state)
 	{
-		float num;
+		float progress;
 		// At or past the last defined level the bar is full, which also prevents indexing past
 		// Levels.
 		if(state.Level >= state.Levels.Length)
 		{
-			num = 1f;
+			progress = 1f;
 		}
 		else
 		{
-			float num2 = (float)state.Balance.GetValue("XP");
+			float xp = (float)state.Balance.GetValue("XP");
 			// Levels is indexed so that [Level-1] is the current threshold and [Level] the next
 			// one. Level must therefore be at least 1. Example: thresholds 100 and 300 with 150 XP
 			// give 0.25.
-			float xP = state.Levels[state.Level - 1].XP;
-			float xP2 = state.Levels[state.Level].XP;
-			num = (num2 - xP) / (xP2 - xP);
+			float currentThreshold = state.Levels[state.Level - 1].XP;
+			float nextThreshold = state.Levels[state.Level].XP;
+			progress = (xp - currentThreshold) / (nextThreshold - currentThreshold);
 		}
 		// XP outside the span, such as stale balance data, is clamped to 0..1.
-		if(num < 0f)
+		if(progress < 0f)
 		{
-			num = 0f;
+			progress = 0f;
 		}
-		else if(num > 1f)
+		else if(progress > 1f)
 		{
-			num = 1f;
+			progress = 1f;
 		}
-		this.LevelProgressLabel.text = Formatter.Instance.Percentage(num);
-		this.LevelProgressbar.value = num;
+		this.LevelProgressLabel.text = Formatter.Instance.Percentage(progress);
+		this.LevelProgressbar.value = progress;
 	}
 
 	public void UpdateBalance(CIGGameState state)
@@ -271,34 +271,34 @@ public class HUDView : GUIView
 
 	public void UpdateHappiness(float progress, int happiness, int housing)
 	{
-		string text;
+		string spriteName;
 		// With no housing the ratio is undefined. The bar shows 0 with a neutral face and the
 		// incoming progress is ignored.
 		if(housing == 0)
 		{
 			progress = 0f;
-			text = "smiley_ok";
+			spriteName = "smiley_ok";
 		}
 		else
 		{
 			// Example: happiness 60 with housing 100 gives 0.6, shown sad. 0.75 up to 1.0 is ok,
 			// and only above 1.0 is happy.
-			progress = Mathf.Max(0f, (float)happiness / (float)housing);
+			progress = Mathf.Max(0f, (float)happiness / housing);
 			if(progress < 0.75f)
 			{
-				text = "smiley_sad";
+				spriteName = "smiley_sad";
 			}
 			else if(progress > 1f)
 			{
-				text = "smiley_happy";
+				spriteName = "smiley_happy";
 			}
             else
             {
-                text = "smiley_ok";
+                spriteName = "smiley_ok";
             }
 		}
 		this.HappynessLabel.text = Formatter.Instance.Percentage(progress);
-		this.HappynessSprite.spriteName = text;
+		this.HappynessSprite.spriteName = spriteName;
 		this.HappynessProgressbar.value = progress;
 	}
 
@@ -324,15 +324,15 @@ public class HUDView : GUIView
 
 	public void UpdateAchievements(List<AchievementDefinition> sortedAchievements)
 	{
-		int num = 0;
-		bool flag = false;
-		bool flag2 = false;
+		int shown = 0;
+		bool videoVisible = false;
+		bool inviteVisible = false;
 		try
 		{
 			// If a button is missing this throws, and both flags stay false, so no slot is
 			// reserved for it.
-			flag = this.GetButtonFor(AchievementType.WatchVideoAds).LocalGO.activeSelf;
-			flag2 = this.GetButtonFor(AchievementType.InviteFriends).LocalGO.activeSelf;
+			videoVisible = this.GetButtonFor(AchievementType.WatchVideoAds).LocalGO.activeSelf;
+			inviteVisible = this.GetButtonFor(AchievementType.InviteFriends).LocalGO.activeSelf;
 		}
 		catch(System.Exception e)
 		{
@@ -340,40 +340,40 @@ public class HUDView : GUIView
 		}
 		// Six slots at most, minus one each for a visible video button, a visible invite button
 		// and the Christmas season.
-		int num2 = (!flag) ? 6 : 5;
-		num2 = ((!flag2) ? num2 : (num2 - 1));
-		num2 = ((!CIGSettings.Instance.IsChristmas) ? num2 : (num2 - 1));
+		int slots = (!videoVisible) ? MAX_VISIBLE_ACHIEVEMENTS : (MAX_VISIBLE_ACHIEVEMENTS - 1);
+		slots = ((!inviteVisible) ? slots : (slots - 1));
+		slots = ((!CIGSettings.Instance.IsChristmas) ? slots : (slots - 1));
 		for(int i = 0; i < sortedAchievements.Count; i++)
 		{
 			// Enum.Parse throws if a definition key is not an AchievementType name.
-			AchievementType achievementType = (AchievementType)((int)System.Enum.Parse(typeof(AchievementType), sortedAchievements[i].Key));
-			AchievementButton buttonFor = this.GetButtonFor(achievementType);
-			if(!(buttonFor == null))
+			AchievementType achievementType = (AchievementType)System.Enum.Parse(typeof(AchievementType), sortedAchievements[i].Key);
+			AchievementButton button = this.GetButtonFor(achievementType);
+			if(button != null)
 			{
 				// Christmas, invite and video buttons get fixed name prefixes 0, 1 and 2 and are
 				// never toggled here. Their visibility comes from their own setters.
 				if(achievementType == AchievementType.ChristmasGifts)
 				{
-					buttonFor.LocalGO.name = "0" + buttonFor.Achievement.ToString();
+					button.LocalGO.name = "0" + button.Achievement.ToString();
 				}
 				else if(achievementType == AchievementType.InviteFriends)
 				{
-					buttonFor.LocalGO.name = "1" + buttonFor.Achievement.ToString();
+					button.LocalGO.name = "1" + button.Achievement.ToString();
 				}
 				else if(achievementType == AchievementType.WatchVideoAds)
 				{
-					buttonFor.LocalGO.name = "2" + buttonFor.Achievement.ToString();
+					button.LocalGO.name = "2" + button.Achievement.ToString();
 				}
 				else
 				{
 					// Other buttons are named by sorted position from 3 upward. They are shown
 					// while active and until the slot budget is used.
-					buttonFor.LocalGO.name = i + 3 + buttonFor.Achievement.ToString();
-					bool state = sortedAchievements[i].IsActive && num < num2;
-					buttonFor.LocalGO.SetActive(state);
+					button.LocalGO.name = i + 3 + button.Achievement.ToString();
+					bool state = sortedAchievements[i].IsActive && shown < slots;
+					button.LocalGO.SetActive(state);
 					if(state)
 					{
-						num++;
+						shown++;
 					}
 				}
 			}
@@ -468,8 +468,8 @@ public class HUDView : GUIView
 	{
 		// A button must exist for the achievement's type. The mark is shown while the achievement
 		// is not yet Shown.
-		AchievementButton buttonFor = this.GetButtonFor((AchievementType)((int)System.Enum.Parse(typeof(AchievementType), achievement.Key)));
-		buttonFor.SetMark(!achievement.Shown, animated);
+		AchievementButton button = this.GetButtonFor((AchievementType)System.Enum.Parse(typeof(AchievementType), achievement.Key));
+		button.SetMark(!achievement.Shown, animated);
 	}
 
     private AchievementButton GetButtonFor(AchievementType achievement)
@@ -486,28 +486,28 @@ public class HUDView : GUIView
 
 	public void SetVideoButton(bool state)
 	{
-		AchievementButton buttonFor = this.GetButtonFor(AchievementType.WatchVideoAds);
-		buttonFor.LocalGO.SetActive(state);
+		AchievementButton button = this.GetButtonFor(AchievementType.WatchVideoAds);
+		button.LocalGO.SetActive(state);
 	}
 
 	public void SetInviteButton(bool state)
 	{
-		AchievementButton buttonFor = this.GetButtonFor(AchievementType.InviteFriends);
+		AchievementButton button = this.GetButtonFor(AchievementType.InviteFriends);
 		// When the invite button first appears it gets an unanimated mark to draw attention.
-		if(!buttonFor.LocalGO.activeSelf && state)
+		if(!button.LocalGO.activeSelf && state)
 		{
-			buttonFor.SetMark(true, false);
+			button.SetMark(true, false);
 		}
-		buttonFor.LocalGO.SetActive(state);
+		button.LocalGO.SetActive(state);
 	}
 
 	public void SetChristmasButton()
 	{
-		AchievementButton buttonFor = this.GetButtonFor(AchievementType.ChristmasGifts);
+		AchievementButton button = this.GetButtonFor(AchievementType.ChristmasGifts);
 		// This null check lets layouts without a Christmas button skip it.
-		if(buttonFor != null)
+		if(button != null)
 		{
-			buttonFor.gameObject.SetActive(CIGSettings.Instance.IsChristmas);
+			button.gameObject.SetActive(CIGSettings.Instance.IsChristmas);
 		}
 	}
 }
