@@ -1,6 +1,4 @@
-using UnityEngine;
-using global::System;
-using global::System.Collections;
+using System;
 
 public class QuanoTroException : Exception {
 

@@ -40,7 +40,7 @@ namespace LanvoRix
                 {
                     // Without an asset, a fresh in-memory instance is built with keys from
                     // GetKeys. It is not saved as an asset.
-                    _instance = (T)CreateInstance<T>();
+                    _instance = CreateInstance<T>();
                     _instance.platformDependent = new PlatformDependentSettings(_instance.GetKeys());
                 }
                 return _instance;
