@@ -79,9 +79,9 @@ public class BuildingPopupView : PopupBaseView
 		this.RelocateButton.gameObject.SetActive(!speedupState && !this.building.CanActivate && this.building.movable);
 		this.DestroyButton.gameObject.SetActive(!speedupState && this.building.destructible);
 		// The video button replaces both paid speedups only when all of these hold: the building
-		// is upgrading, UpgradeTimeLeft is at most 1800, the gold cost is at most 1.0 (decimal 10
-		// with scale 1), and a video reward is both allowed and loaded.
-		if(speedupState && this.building.IsUpgrading && this.building.UpgradeTimeLeft <= 1800.0 && this.building.SpeedupCostGold <= new decimal(10, 0, 0, false, 1) && Singleton<VideoRewards2Manager>.Instance.CanGetVideoRewardNow() && Singleton<DefaultVideoManager>.Instance.VideoAvailable)
+		// is upgrading, UpgradeTimeLeft is at most 1800, the gold cost is at most 1.0, and a video
+		// reward is both allowed and loaded.
+		if(speedupState && this.building.IsUpgrading && this.building.UpgradeTimeLeft <= 1800.0 && this.building.SpeedupCostGold <= 1.0m && Singleton<VideoRewards2Manager>.Instance.CanGetVideoRewardNow() && Singleton<DefaultVideoManager>.Instance.VideoAvailable)
 		{
 			this.SpeedupGoldButton.gameObject.SetActive(false);
 			this.SpeedupCashButton.gameObject.SetActive(false);
@@ -110,7 +110,7 @@ public class BuildingPopupView : PopupBaseView
 	{
 		// Fits the sprite inside the cached icon box. The widget size is then rounded to whole
 		// pixels.
-		Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, (float)this.iconWidth, (float)this.iconHeight), sprite);
+		Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, this.iconWidth, this.iconHeight), sprite);
 		this.BuildingSprite.sprite2D = sprite;
 		this.BuildingSprite.width = Mathf.RoundToInt(rect.width);
 		this.BuildingSprite.height = Mathf.RoundToInt(rect.height);

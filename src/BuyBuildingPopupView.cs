@@ -36,7 +36,7 @@ public class BuyBuildingPopupView : PopupBaseView
 	{
 		this.TitleLabel.text = title;
 		this.InfoLabel.text = body;
-		Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, (float)this.iconWidth, (float)this.iconHeight), icon);
+		Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, this.iconWidth, this.iconHeight), icon);
 		this.BuildingSprite.sprite2D = icon;
 		this.BuildingSprite.width = Mathf.RoundToInt(rect.width);
 		this.BuildingSprite.height = Mathf.RoundToInt(rect.height);

@@ -16,10 +16,10 @@ public class BuyExpansionPopupView : PopupBaseView
 	{
 		// The keys "Gold" and "Cash" must match the keys used in the Currencies object and in
 		// BuyWith below.
-		string text = LanvoRix.Formatter.Instance.GameCurrency(price.GetValue("Gold"));
-		string text2 = LanvoRix.Formatter.Instance.GameCurrency(price.GetValue("Cash"));
-		this.GoldLabel.text = string.Format(Localization.Get("buy_with_diamonds"), text);
-		this.CashLabel.text = string.Format(Localization.Get("buy_with_cash"), text2);
+		string gold = LanvoRix.Formatter.Instance.GameCurrency(price.GetValue("Gold"));
+		string cash = LanvoRix.Formatter.Instance.GameCurrency(price.GetValue("Cash"));
+		this.GoldLabel.text = string.Format(Localization.Get("buy_with_diamonds"), gold);
+		this.CashLabel.text = string.Format(Localization.Get("buy_with_cash"), cash);
 	}
 
 	public void OnBuyWithGoldClicked()

@@ -27,10 +27,10 @@ public class CurrencyExchangeOfficePopupView : PopupBaseView
 		this.instantiatedObjects.Clear();
 		for(int i = 0; i < deals.Length; i++)
 		{
-			GameObject gameObject = NGUITools.AddChild(this.Grid.gameObject, this.ExchangeCurrencyButtonPrefab);
-			this.instantiatedObjects.Add(gameObject);
-			gameObject.name = i + gameObject.name;
-			ExchangeButton exchangeButton = gameObject.GetComponent<ExchangeButton>();
+			GameObject buttonObject = NGUITools.AddChild(this.Grid.gameObject, this.ExchangeCurrencyButtonPrefab);
+			this.instantiatedObjects.Add(buttonObject);
+			buttonObject.name = i + buttonObject.name;
+			ExchangeButton exchangeButton = buttonObject.GetComponent<ExchangeButton>();
 			// The third argument is the previous deal's Active flag; the first deal always
 			// receives true.
 			exchangeButton.SetExchangeDeal(deals[i], (PopupBaseState)this.State, (i > 0) ? deals[i - 1].Active : true);

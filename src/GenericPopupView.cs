@@ -76,23 +76,21 @@ public class GenericPopupView : PopupBaseView
 		if(icon != null)
 		{
 			this.iconSprite.sprite2D = icon;
-			Rect rect2 = CIGUtilities.ScaleSprite(this.maxSize, icon);
-			this.iconSprite.width = Mathf.RoundToInt(rect2.width);
-			this.iconSprite.height = Mathf.RoundToInt(rect2.height);
+			Rect rect = CIGUtilities.ScaleSprite(this.maxSize, icon);
+			this.iconSprite.width = Mathf.RoundToInt(rect.width);
+			this.iconSprite.height = Mathf.RoundToInt(rect.height);
 		}
 		this.iconSprite.cachedGameObject.SetActive(icon != null);
 		// A null or empty button text hides that button.
 		this.greenButton.gameObject.SetActive(!string.IsNullOrEmpty(greentext));
 		if(!string.IsNullOrEmpty(greentext))
 		{
-			UILabel componentInChildren = this.greenButton.GetComponentInChildren<UILabel>();
-			componentInChildren.text = greentext;
+			this.greenButton.GetComponentInChildren<UILabel>().text = greentext;
 		}
 		this.redButton.gameObject.SetActive(!string.IsNullOrEmpty(redtext));
 		if(!string.IsNullOrEmpty(redtext))
 		{
-			UILabel componentInChildren2 = this.redButton.GetComponentInChildren<UILabel>();
-			componentInChildren2.text = redtext;
+			this.redButton.GetComponentInChildren<UILabel>().text = redtext;
 		}
 		// The grid and body are laid out first, then the background scaler sizes itself around the
 		// result.

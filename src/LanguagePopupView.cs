@@ -9,27 +9,26 @@ public class LanguagePopupView : PopupBaseView
 	public override void Open()
 	{
 		base.Open();
-		LanguageItem[] componentsInChildren = base.GetComponentsInChildren<LanguageItem>();
-		foreach(LanguageItem languageItem in componentsInChildren)
+		foreach(LanguageItem languageItem in base.GetComponentsInChildren<LanguageItem>())
 		{
 			languageItem.gameObject.SetActive(Singleton<GameInterface>.Instance.IsLanguageAllowed(languageItem.language));
 		}
-		UIGridPivot componentInChildren = base.GetComponentInChildren<UIGridPivot>();
-		if(componentInChildren != null)
+		UIGridPivot grid = base.GetComponentInChildren<UIGridPivot>();
+		if(grid != null)
 		{
 			// Hidden items are activated or deactivated first, so the grid closes the gaps they
 			// leave.
-			componentInChildren.Reposition();
+			grid.Reposition();
 		}
 	}
 
 	public void OnLanguageSelected(GameObject go)
 	{
-		LanguageItem component = go.GetComponent<LanguageItem>();
+		LanguageItem item = go.GetComponent<LanguageItem>();
 		// Clicks from objects without a LanguageItem are ignored.
-		if(component != null)
+		if(item != null)
 		{
-			((LanguagePopupState)this.State).SelectLanguage(Language.Get(component.language));
+			((LanguagePopupState)this.State).SelectLanguage(Language.Get(item.language));
 		}
 	}
 }

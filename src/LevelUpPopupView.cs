@@ -33,7 +33,7 @@ public class LevelUpPopupView : PopupBaseView
 		base.Init();
 		// The designed icon size is stored before PrepareIcon resizes the widget, and it serves as
 		// the fitting box for both slots.
-		this.iconCanvas = new Vector2((float)this.BuildingIcon1.width, (float)this.BuildingIcon1.height);
+		this.iconCanvas = new Vector2(this.BuildingIcon1.width, this.BuildingIcon1.height);
 	}
 
 	public void ShowBuildings(string title, string subtitle, Sprite sprite1, string text1, Sprite sprite2, string text2)
@@ -65,19 +65,19 @@ public class LevelUpPopupView : PopupBaseView
 		this.CurrencyIcon.MakePixelPerfect();
 	}
 
-	private void PrepareIcon(UILabel uilabel, UI2DSprite uisprite, string text, Sprite icon)
+	private void PrepareIcon(UILabel label, UI2DSprite iconSprite, string text, Sprite icon)
 	{
 		// A slot is shown only with both a sprite and non-empty text. Its parent is toggled, so
 		// the label hides with the icon.
-		bool flag = icon != null && !string.IsNullOrEmpty(text);
-		uisprite.cachedTransform.parent.gameObject.SetActive(flag);
-		if(flag)
+		bool visible = icon != null && !string.IsNullOrEmpty(text);
+		iconSprite.cachedTransform.parent.gameObject.SetActive(visible);
+		if(visible)
 		{
-			uilabel.text = text;
-			uisprite.sprite2D = icon;
+			label.text = text;
+			iconSprite.sprite2D = icon;
 			Rect rect = CIGUtilities.ScaleSprite(new Rect(0f, 0f, this.iconCanvas.x, this.iconCanvas.y), icon);
-			uisprite.width = Mathf.RoundToInt(rect.width);
-			uisprite.height = Mathf.RoundToInt(rect.height);
+			iconSprite.width = Mathf.RoundToInt(rect.width);
+			iconSprite.height = Mathf.RoundToInt(rect.height);
 		}
 	}
 }

@@ -37,9 +37,9 @@ public class MoreCashGoldPopupView : SingletonMonobehaviour<MoreCashGoldPopupVie
 		}
 		for(int j = 0; j < this.paymentButtons.Length; j++)
 		{
-			GameObject gameObject = NGUITools.AddChild(this.Grid.gameObject, this.PaymentButtonPrefab);
-			gameObject.GetComponent<BuyMoreCurrencyButton>().Data = this.paymentButtons[j];
-			this.instances.Add(gameObject);
+			GameObject buttonObject = NGUITools.AddChild(this.Grid.gameObject, this.PaymentButtonPrefab);
+			buttonObject.GetComponent<BuyMoreCurrencyButton>().Data = this.paymentButtons[j];
+			this.instances.Add(buttonObject);
 		}
 		this.Grid.enabled = true;
 		this.Grid.Reposition();
